@@ -45,13 +45,15 @@ namespace DungeonBandit
 		}
 		
 		/// <summary>
-		/// Queues every shot and then removes them at once using the deletion-only Update overload.
+		/// Queues every shot and its light, and then removes the shots at once using the
+		/// deletion-only Update overload.
 		/// </summary>
 		public void RemoveAllBullets()
 		{
 			for(LinkedListNode<Bullet> enode = BulletList.First; enode != null; enode = enode.Next)
 			{
 				Bullet b = enode.Value;
+				if (b.Light != null) DungeonBanditGame.GlobalLights.DeleteItem(b.Light);
 				DeleteItem(b);
 			}
 			Update(1.0f);
@@ -79,8 +81,6 @@ namespace DungeonBandit
 					Int32 border = (Int32)b.Position.X - (bx * 40);
 					Int32 bordery = (Int32)b.Position.Y - (by * 40);
 					i = DungeonBanditGame.Level.GetTile(bx, by);
-					// border and bordery keep the values from before the Y move; this branch does
-					// not recompute them after moving Y, unlike types 2 to 5.
 					if (DungeonBanditGame.Level.GetSolid(i, b.Velocity, border, bordery))
 					{
 						b.Position.X -= b.Velocity.X * ticks;
@@ -91,6 +91,8 @@ namespace DungeonBandit
 					b.Position.Y += b.Velocity.Y * ticks;
 					bx = (Int32)b.Position.X / 40;
 					by = (Int32)b.Position.Y / 40;
+					border = (Int32)b.Position.X - (bx * 40);
+					bordery = (Int32)b.Position.Y - (by * 40);
 					i = DungeonBanditGame.Level.GetTile(bx, by);
 					if (DungeonBanditGame.Level.GetSolid(i, b.Velocity, border, bordery))
 					{
@@ -252,9 +254,8 @@ namespace DungeonBandit
 						
 						b.Life = 0;
 					}
-					// A wall hit explodes the shot here; because Life is set to 0.0 and not below
-					// it, the death code further down runs a second explosion, splash and effect
-					// on the same tick.
+					// A wall hit explodes the shot here and ends it at once, so the death code
+					// further down does not run a second explosion, splash and effect.
 					if (DungeonBanditGame.Level.GetSolidBullet(i, b.Velocity, border, bordery))
 					{
 						b.Life = 0.0f;
@@ -276,6 +277,10 @@ namespace DungeonBandit
 						    DungeonBanditGame.StartEffect(0);
 						    DungeonBanditGame.Level.SetTile(bx, by, 3);
 						}
+						
+						if (b.Light != null) DungeonBanditGame.GlobalLights.DeleteItem(b.Light);
+						DeleteItem(b);
+						continue;
 					}
 					
 					Vector2 tv;
@@ -325,8 +330,8 @@ namespace DungeonBandit
 					}
 				}
 				
-				// Enemy hits are checked after the movement step, so a shot that a wall has just
-				// killed can still damage an enemy on the same tick.
+				// Enemy hits are checked after the movement step, so a shot other than a rocket that
+				// a wall has just killed can still damage an enemy on the same tick.
 				if (es != null) 
 				{
 					for(LinkedListNode<Enemy> enodee = es.EnemyList.First; enodee != null; enodee = enodee.Next)
@@ -353,8 +358,8 @@ namespace DungeonBandit
 				}
 				
 				
-				// A shot dies only when Life goes strictly below zero, so both wall and enemy hits
-				// that set Life to 0 rely on this subtraction to finish it.
+				// A shot dies only when Life goes strictly below zero, so both wall hits (but a
+				// rocket's) and enemy hits that set Life to 0 rely on this subtraction to finish it.
 				b.Life -= ticks;
 				if (b.Life < 0.0f)
 				{

@@ -181,8 +181,8 @@ namespace DungeonBandit
 		}
 		
 		/// <summary>
-		/// Only queues the particles; the Update call flushes the queue, and with one tick it also
-		/// ages any light-driven particles.
+		/// Only queues the particles and their lights; the Update call flushes the particle queue,
+		/// and with one tick it also ages any light-driven particles.
 		/// </summary>
 		public void RemoveAllParticles()
 		{
@@ -190,6 +190,8 @@ namespace DungeonBandit
 			while (node != null)
 			{
 				Particle p = (Particle)node.Value;
+				if (p.Light != null)
+					DungeonBanditGame.GlobalLights.DeleteItem( p.Light );
 				DeleteItem( p );
 				node = node.Next;
 			}
@@ -215,14 +217,14 @@ namespace DungeonBandit
 					// OrigRadius.
 					p.Light.SetRadius( (p.Life / p.LightLife) * p.Light.OrigRadius );
 				}
-				if (p.Life < 0f)
+				if (p.Life <= 0f)
 				{
 					if (p.Light != null)
 						DungeonBanditGame.GlobalLights.DeleteItem( p.Light );
 					DeleteItem(p);
 				}
-				// A particle with negative Life is queued twice here; removal below tolerates the
-				// duplicate.
+				// A particle whose Life has run out is queued twice here; removal below tolerates
+				// the duplicate.
 				if (p.Life <= 0f)			
 					DeleteItem(p);
 			}

@@ -163,6 +163,7 @@ namespace DungeonBandit
             // update ai and graphic
             AIType = DungeonBanditGame.AITypes.kAI_WormHead;
             Texture = 59;
+            Sprite.ChangeTexture(DungeonBanditGame.Textures[Texture].Texture);
             HeadEnemy = null;
 
             // This snaps to the centre of a 40-pixel cell. Example: an X of 97 becomes 2*40+20 =
@@ -1002,7 +1003,9 @@ namespace DungeonBandit
                         Position.X += Velocity.X;
                         Position.Y += Velocity.Y;
                     }
-                    else
+                    // Boulders move only in MoveBoulder, after their velocity is clamped at walls.
+                    else if (AIType != DungeonBanditGame.AITypes.kAI_Boulder && AIType != DungeonBanditGame.AITypes.kAI_Boulder1
+                        && AIType != DungeonBanditGame.AITypes.kAI_Boulder2 && AIType != DungeonBanditGame.AITypes.kAI_Boulder3)
                     {
                         Position.X += Velocity.X * ticks;
                         Position.Y += Velocity.Y * ticks;

@@ -20,7 +20,7 @@ public class SampleSprite
 	public bool Lit;
 	public VertexBuffer vertices = new VertexBuffer();
 
-	Texture2D texture;
+	public Texture2D texture;
 
 	public SampleSprite(Texture2D texture, float positionX, float positionY)
 	{

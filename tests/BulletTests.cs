@@ -103,7 +103,7 @@ namespace DungeonBandit.Tests
 			Game.Frames(1);
 			Assert.Equal(broken, Level.GetTile(6, 1));
 			Assert.Equal(0, Bullets.GetNumBullets());
-			Assert.True(GlobalLights.GetNumLights() > 0);
+			Assert.Equal(1, GlobalLights.GetNumLights());
 		}
 
 		[Fact]
@@ -195,10 +195,12 @@ namespace DungeonBandit.Tests
 			Assert.Equal(1, GlobalLights.GetNumLights());
 			Assert.False(Game.Find(AITypes.kAI_Snake).Alive);
 
-			Shoot(0, 100f, 100f, 0f, 0f, 1f);
+			Shoot(0, 100f, 100f, 0f, 0f, 1f).Light = GlobalLights.CreateLight();
 			Shoot(2, 100f, 100f, 0f, 0f, 1f);
 			Bullets.RemoveAllBullets();
+			GlobalLights.Update(0f);
 			Assert.Equal(0, Bullets.GetNumBullets());
+			Assert.Equal(1, GlobalLights.GetNumLights());
 		}
 
 		[Fact]

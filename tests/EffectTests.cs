@@ -64,9 +64,19 @@ namespace DungeonBandit.Tests
 			Assert.Equal(0, Particles.GetNumParticles());
 			Assert.Equal(0, GlobalLights.GetNumLights());
 
-			Particles.CreateParticle(37, new Vector2(100f, 100f), new Vector2(0f, 0f)).Life = 100f;
+			// A lit particle whose Life runs out exactly at zero, and one cleared with the rest.
+			foreach (float life in new[] { 1f, 100f })
+			{
+				Particle lit = Particles.CreateParticle(38, new Vector2(100f, 100f), new Vector2(0f, 0f));
+				lit.Life = life;
+				lit.Light = GlobalLights.CreateLight();
+				lit.LightLife = life;
+			}
+			Particles.Update(1f);
 			Particles.RemoveAllParticles();
+			GlobalLights.Update(0f);
 			Assert.Equal(0, Particles.GetNumParticles());
+			Assert.Equal(0, GlobalLights.GetNumLights());
 		}
 
 		[Fact]

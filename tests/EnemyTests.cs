@@ -88,6 +88,7 @@ namespace DungeonBandit.Tests
 			Assert.False(body[1].Alive);
 			Assert.Null(body[0].NextEnemy);
 			Assert.Equal(AITypes.kAI_WormHead, body[2].AIType);
+			Assert.Same(Textures[59].Texture, body[2].Sprite.texture);
 			Assert.Null(body[2].HeadEnemy);
 			Assert.Same(body[2], body[3].HeadEnemy);
 			Assert.Equal(1, body[3].WormSegment);

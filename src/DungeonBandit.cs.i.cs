@@ -223,10 +223,6 @@ namespace DungeonBandit
 						DungeonBanditGame.GlobalLights.DeleteItem( p.Light );
 					DeleteItem(p);
 				}
-				// A particle whose Life has run out is queued twice here; removal below tolerates
-				// the duplicate.
-				if (p.Life <= 0f)			
-					DeleteItem(p);
 			}
 			
 			// Removal is deferred to here so the walk above never edits ParticleList while walking

@@ -665,10 +665,10 @@ namespace DungeonBandit
         private void CheckForBoulders()
         {
             // check intersections with boulders
-            LinkedListNode<Enemy> e = DungeonBanditGame.BoulderEnemies.EnemyList.First;
-            while (e != null)
+            LinkedListNode<Enemy> node = DungeonBanditGame.BoulderEnemies.EnemyList.First;
+            while (node != null)
             {
-                Enemy boulder = (Enemy)e.Value;
+                Enemy boulder = node.Value;
                 if (IntersectsWithEnemyBoulder(ref boulder))
                 {
                     // A moving boulder kills the enemy. A resting boulder forces a new heading on
@@ -680,7 +680,7 @@ namespace DungeonBandit
                     else
                         ChangeDirectionTime = -1;
                 }
-                e = e.Next;
+                node = node.Next;
 
             }    // end boulders
         }

@@ -48,8 +48,7 @@ namespace DungeonBandit
 			LinkedListNode<GameLight> Node = LightList.First;
 			while(Node != null )
 			{				
-				GameLight temp = Node.Value;
-				DeleteItem(temp);
+				DeleteItem(Node.Value);
 				
 				Node = Node.Next;
 			}
@@ -66,8 +65,6 @@ namespace DungeonBandit
 
 		public void Update(float ticks)
 		{
-			Player p = DungeonBanditGame.MyPlayer;
-			
 			LinkedListNode<GameLight> Node = LightList.First;
 			while(Node != null )
 			{				
@@ -126,10 +123,10 @@ namespace DungeonBandit
 				
 				if(g.Active)
 				{
-					float Dist1 = DungeonBanditGame.CameraPosition.X - g.Position.X;
-					float Dist2 = DungeonBanditGame.CameraPosition.Y - g.Position.Y;
+					float DistX = DungeonBanditGame.CameraPosition.X - g.Position.X;
+					float DistY = DungeonBanditGame.CameraPosition.Y - g.Position.Y;
 					// Squared distance is compared with 480 squared, avoiding a square root.
-					float Dist = Dist1 * Dist1 + Dist2 * Dist2;
+					float Dist = DistX * DistX + DistY * DistY;
 					if(Dist < 480.0f * 480.0f) LocalLights.AddItem(g); // rough estimation since we are pythagoring on screen space
 				}
 				

@@ -78,22 +78,22 @@ namespace DungeonBandit
 			
 			Rectangle uv = new Rectangle();
 		
-			// Quad half-size in pixels, truncated to whole pixels; the quad spans minus pu to plus
-			// pu, so it is centred on the position.
-			float pu = (int)(tex.tilewidth * tex.tilescale * Scale);
-			float pu2 = (int)(tex.tileheight * tex.tilescale * Scale);
+			// Quad half-size in pixels, truncated to whole pixels; the quad spans minus w to plus
+			// w, so it is centred on the position.
+			float w = (int)(tex.tilewidth * tex.tilescale * Scale);
+			float h = (int)(tex.tileheight * tex.tilescale * Scale);
 			
-			float pv = -pu;
-            float pt = -pu2;
-            float pu3 = pu;
-			float pv2 = pu2;
+			float x1 = -w;
+            float y1 = -h;
+            float x2 = w;
+			float y2 = h;
 			
 			// Frames are laid out row by row; with 4 tiles per row, frame 6 is column 2, row 1.
-			int fu = CurrentFrame % tex.numTilesX;
-			int fu2 = CurrentFrame / tex.numTilesX;
+			int tilex = CurrentFrame % tex.numTilesX;
+			int tiley = CurrentFrame / tex.numTilesX;
 			
-			uv.X = tex.tileW * fu;
-			uv.Y = tex.tileH * fu2;
+			uv.X = tex.tileW * tilex;
+			uv.Y = tex.tileH * tiley;
 			
 			// Width and Height hold the right and bottom edges here, not sizes.
 			uv.Width = uv.X + tex.tileW;
@@ -102,10 +102,10 @@ namespace DungeonBandit
 			// clockwise from bottom left
 			Sprite.vertices.SetVertices(0, new float[]
 				{
-					pv, pt, 0f,
-					pu3, pt, 0f,
-					pu3, pv2, 0f,
-					pv, pv2, 0f,
+					x1, y1, 0f,
+					x2, y1, 0f,
+					x2, y2, 0f,
+					x1, y2, 0f,
 				});
 				              // clockwise from bottom left
 			Sprite.vertices.SetVertices(1, new float[]
@@ -189,7 +189,7 @@ namespace DungeonBandit
 			LinkedListNode<Particle> node = ParticleList.First;
 			while (node != null)
 			{
-				Particle p = (Particle)node.Value;
+				Particle p = node.Value;
 				if (p.Light != null)
 					DungeonBanditGame.GlobalLights.DeleteItem( p.Light );
 				DeleteItem( p );
@@ -205,8 +205,7 @@ namespace DungeonBandit
 			LinkedListNode<Particle> node = ParticleList.First;
 			while (node != null)
 			{
-				Particle p = (Particle)node.Value;
-				// Important to get moving before any list modification.
+				Particle p = node.Value;
 				node = node.Next;	// Important to get moving before any list modification.
 				p.Update(ticks);
 				p.Life -= ticks;
@@ -230,10 +229,9 @@ namespace DungeonBandit
 			node = ParticlesToRemove.First;
 			while (node != null)
 			{
-				Particle p = (Particle)node.Value;
+				Particle p = node.Value;
 				ParticleList.Remove(p);
 				p.Sprite.Dispose();
-				p = null;
 				node = node.Next;
 			}
 			ParticlesToRemove.Clear();
@@ -244,7 +242,7 @@ namespace DungeonBandit
 			LinkedListNode<Particle> node = ParticleList.First;
 			while (node != null)
 			{
-				Particle p = (Particle)node.Value;
+				Particle p = node.Value;
 				p.Draw();
 				node = node.Next;
 			}

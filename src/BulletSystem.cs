@@ -50,9 +50,9 @@ namespace DungeonBandit
 		/// </summary>
 		public void RemoveAllBullets()
 		{
-			for(LinkedListNode<Bullet> enode = BulletList.First; enode != null; enode = enode.Next)
+			for(LinkedListNode<Bullet> bnode = BulletList.First; bnode != null; bnode = bnode.Next)
 			{
-				Bullet b = enode.Value;
+				Bullet b = bnode.Value;
 				if (b.Light != null) DungeonBanditGame.GlobalLights.DeleteItem(b.Light);
 				DeleteItem(b);
 			}
@@ -61,10 +61,10 @@ namespace DungeonBandit
 		
 		public void Update(float ticks, ref EnemySystem es)
 		{
-			byte i;
-			for(LinkedListNode<Bullet> enode = BulletList.First; enode != null; enode = enode.Next)
+			byte tile;
+			for(LinkedListNode<Bullet> bnode = BulletList.First; bnode != null; bnode = bnode.Next)
 			{
-				Bullet b = enode.Value;
+				Bullet b = bnode.Value;
 				
 				// Type 1 spins in proportion to its speed, so its spin slows as the 0.99 friction
 				// below bleeds speed away.
@@ -76,12 +76,12 @@ namespace DungeonBandit
 					// reflected alone, letting a shot slide or bounce off a wall instead of
 					// stopping dead.
 					b.Position.X += b.Velocity.X * ticks;
-					Int32 bx = (Int32)b.Position.X / 40;
-					Int32 by = (Int32)b.Position.Y / 40;
-					Int32 border = (Int32)b.Position.X - (bx * 40);
-					Int32 bordery = (Int32)b.Position.Y - (by * 40);
-					i = DungeonBanditGame.Level.GetTile(bx, by);
-					if (DungeonBanditGame.Level.GetSolid(i, b.Velocity, border, bordery))
+					Int32 bx = (Int32)b.Position.X / DungeonBanditGame.TILESIZE;
+					Int32 by = (Int32)b.Position.Y / DungeonBanditGame.TILESIZE;
+					Int32 borderx = (Int32)b.Position.X - (bx * DungeonBanditGame.TILESIZE);
+					Int32 bordery = (Int32)b.Position.Y - (by * DungeonBanditGame.TILESIZE);
+					tile = DungeonBanditGame.Level.GetTile(bx, by);
+					if (DungeonBanditGame.Level.GetSolid(tile, b.Velocity, borderx, bordery))
 					{
 						b.Position.X -= b.Velocity.X * ticks;
 						b.Velocity.X = -b.Velocity.X;
@@ -89,12 +89,12 @@ namespace DungeonBandit
 					}
 					
 					b.Position.Y += b.Velocity.Y * ticks;
-					bx = (Int32)b.Position.X / 40;
-					by = (Int32)b.Position.Y / 40;
-					border = (Int32)b.Position.X - (bx * 40);
-					bordery = (Int32)b.Position.Y - (by * 40);
-					i = DungeonBanditGame.Level.GetTile(bx, by);
-					if (DungeonBanditGame.Level.GetSolid(i, b.Velocity, border, bordery))
+					bx = (Int32)b.Position.X / DungeonBanditGame.TILESIZE;
+					by = (Int32)b.Position.Y / DungeonBanditGame.TILESIZE;
+					borderx = (Int32)b.Position.X - (bx * DungeonBanditGame.TILESIZE);
+					bordery = (Int32)b.Position.Y - (by * DungeonBanditGame.TILESIZE);
+					tile = DungeonBanditGame.Level.GetTile(bx, by);
+					if (DungeonBanditGame.Level.GetSolid(tile, b.Velocity, borderx, bordery))
 					{
 						b.Position.Y -= b.Velocity.Y * ticks;
 						b.Velocity.Y = -b.Velocity.Y;
@@ -109,14 +109,14 @@ namespace DungeonBandit
 					b.Rotation += ticks * 1200.0f;
 					
 					b.Position.X += b.Velocity.X * ticks;
-					Int32 bx = (Int32)b.Position.X / 40;
-					Int32 by = (Int32)b.Position.Y / 40;
-					Int32 border = (Int32)b.Position.X - (bx * 40);
-					Int32 bordery = (Int32)b.Position.Y - (by * 40);
-					i = DungeonBanditGame.Level.GetTile(bx, by);
+					Int32 bx = (Int32)b.Position.X / DungeonBanditGame.TILESIZE;
+					Int32 by = (Int32)b.Position.Y / DungeonBanditGame.TILESIZE;
+					Int32 borderx = (Int32)b.Position.X - (bx * DungeonBanditGame.TILESIZE);
+					Int32 bordery = (Int32)b.Position.Y - (by * DungeonBanditGame.TILESIZE);
+					tile = DungeonBanditGame.Level.GetTile(bx, by);
 					// Tile 39 becomes 38 and the spawners are refreshed only while DifficultyLevel
 					// is below 5; from level 5 upward this tile is left alone.
-					if (i == 39 && DungeonBanditGame.DifficultyLevel < 5) 
+					if (tile == 39 && DungeonBanditGame.DifficultyLevel < 5) 
 					{
 						DungeonBanditGame.Level.SetTile(bx, by, 38);
 						DungeonBanditGame.Level.AdjustSpawners();
@@ -126,19 +126,19 @@ namespace DungeonBandit
 						// once Life drops below zero after ticks is subtracted further down.
 						b.Life = 0;
 					}
-					if (DungeonBanditGame.Level.GetSolid(i, b.Velocity, border, bordery))
+					if (DungeonBanditGame.Level.GetSolid(tile, b.Velocity, borderx, bordery))
 					{
 						b.Position.X -= b.Velocity.X * ticks;
 						b.Velocity.X = -b.Velocity.X;
 					}
 					
 					b.Position.Y += b.Velocity.Y * ticks;
-					bx = (Int32)b.Position.X / 40;
-					by = (Int32)b.Position.Y / 40;
-					border = (Int32)b.Position.X - (bx * 40);
-					bordery = (Int32)b.Position.Y - (by * 40);
-					i = DungeonBanditGame.Level.GetTile(bx, by);
-					if (DungeonBanditGame.Level.GetSolid(i, b.Velocity, border, bordery))
+					bx = (Int32)b.Position.X / DungeonBanditGame.TILESIZE;
+					by = (Int32)b.Position.Y / DungeonBanditGame.TILESIZE;
+					borderx = (Int32)b.Position.X - (bx * DungeonBanditGame.TILESIZE);
+					bordery = (Int32)b.Position.Y - (by * DungeonBanditGame.TILESIZE);
+					tile = DungeonBanditGame.Level.GetTile(bx, by);
+					if (DungeonBanditGame.Level.GetSolid(tile, b.Velocity, borderx, bordery))
 					{
 						b.Position.Y -= b.Velocity.Y * ticks;
 						b.Velocity.Y = -b.Velocity.Y;
@@ -151,12 +151,12 @@ namespace DungeonBandit
 					b.Rotation += ticks * 1200.0f;
 					
 					b.Position.X += b.Velocity.X * ticks;
-					Int32 bx = (Int32)b.Position.X / 40;
-					Int32 by = (Int32)b.Position.Y / 40;
-					Int32 border = (Int32)b.Position.X - (bx * 40);
-					Int32 bordery = (Int32)b.Position.Y - (by * 40);
-					i = DungeonBanditGame.Level.GetTile(bx, by);
-					if (DungeonBanditGame.Level.GetSolid(i, b.Velocity, border, bordery))
+					Int32 bx = (Int32)b.Position.X / DungeonBanditGame.TILESIZE;
+					Int32 by = (Int32)b.Position.Y / DungeonBanditGame.TILESIZE;
+					Int32 borderx = (Int32)b.Position.X - (bx * DungeonBanditGame.TILESIZE);
+					Int32 bordery = (Int32)b.Position.Y - (by * DungeonBanditGame.TILESIZE);
+					tile = DungeonBanditGame.Level.GetTile(bx, by);
+					if (DungeonBanditGame.Level.GetSolid(tile, b.Velocity, borderx, bordery))
 					{
 						b.Position.X -= b.Velocity.X * ticks;
 						b.Velocity.X = -b.Velocity.X;
@@ -165,12 +165,12 @@ namespace DungeonBandit
 					}
 					
 					b.Position.Y += b.Velocity.Y * ticks;
-					bx = (Int32)b.Position.X / 40;
-					by = (Int32)b.Position.Y / 40;
-					border = (Int32)b.Position.X - (bx * 40);
-					bordery = (Int32)b.Position.Y - (by * 40);
-					i = DungeonBanditGame.Level.GetTile(bx, by);
-					if (i == 39 && DungeonBanditGame.DifficultyLevel < 5) 
+					bx = (Int32)b.Position.X / DungeonBanditGame.TILESIZE;
+					by = (Int32)b.Position.Y / DungeonBanditGame.TILESIZE;
+					borderx = (Int32)b.Position.X - (bx * DungeonBanditGame.TILESIZE);
+					bordery = (Int32)b.Position.Y - (by * DungeonBanditGame.TILESIZE);
+					tile = DungeonBanditGame.Level.GetTile(bx, by);
+					if (tile == 39 && DungeonBanditGame.DifficultyLevel < 5) 
 					{
 						DungeonBanditGame.Level.SetTile(bx, by, 38);
 						DungeonBanditGame.Level.AdjustSpawners();
@@ -178,7 +178,7 @@ namespace DungeonBandit
 						
 						b.Life = 0;
 					}
-					if (DungeonBanditGame.Level.GetSolid(i, b.Velocity, border, bordery))
+					if (DungeonBanditGame.Level.GetSolid(tile, b.Velocity, borderx, bordery))
 					{
 						b.Position.Y -= b.Velocity.Y * ticks;
 						b.Velocity.Y = -b.Velocity.Y;
@@ -203,12 +203,12 @@ namespace DungeonBandit
 					b.Alpha = alph/255.0f;
 					
 					b.Position.X += b.Velocity.X * ticks;
-					Int32 bx = (Int32)b.Position.X / 40;
-					Int32 by = (Int32)b.Position.Y / 40;
-					Int32 border = (Int32)b.Position.X - (bx * 40);
-					Int32 bordery = (Int32)b.Position.Y - (by * 40);
-					i = DungeonBanditGame.Level.GetTile(bx, by);
-					if (i == 39 && DungeonBanditGame.DifficultyLevel < 5) 
+					Int32 bx = (Int32)b.Position.X / DungeonBanditGame.TILESIZE;
+					Int32 by = (Int32)b.Position.Y / DungeonBanditGame.TILESIZE;
+					Int32 borderx = (Int32)b.Position.X - (bx * DungeonBanditGame.TILESIZE);
+					Int32 bordery = (Int32)b.Position.Y - (by * DungeonBanditGame.TILESIZE);
+					tile = DungeonBanditGame.Level.GetTile(bx, by);
+					if (tile == 39 && DungeonBanditGame.DifficultyLevel < 5) 
 					{
 						DungeonBanditGame.Level.SetTile(bx, by, 38);
 						DungeonBanditGame.Level.AdjustSpawners();
@@ -219,19 +219,19 @@ namespace DungeonBandit
 					// Types 2, 3 and the default branch test against GetSolidBullet, not GetSolid,
 					// and this branch zeroes the blocked axis instead of reflecting it, so the
 					// shot stops against a wall.
-					if (DungeonBanditGame.Level.GetSolidBullet(i, b.Velocity, border, bordery))
+					if (DungeonBanditGame.Level.GetSolidBullet(tile, b.Velocity, borderx, bordery))
 					{
 						b.Position.X -= b.Velocity.X * ticks;
 						b.Velocity.X = 0.0f;
 					}
 					
 					b.Position.Y += b.Velocity.Y * ticks;
-					bx = (Int32)b.Position.X / 40;
-					by = (Int32)b.Position.Y / 40;
-					border = (Int32)b.Position.X - (bx * 40);
-					bordery = (Int32)b.Position.Y - (by * 40);
-					i = DungeonBanditGame.Level.GetTile(bx, by);
-					if (DungeonBanditGame.Level.GetSolidBullet(i, b.Velocity, border, bordery))
+					bx = (Int32)b.Position.X / DungeonBanditGame.TILESIZE;
+					by = (Int32)b.Position.Y / DungeonBanditGame.TILESIZE;
+					borderx = (Int32)b.Position.X - (bx * DungeonBanditGame.TILESIZE);
+					bordery = (Int32)b.Position.Y - (by * DungeonBanditGame.TILESIZE);
+					tile = DungeonBanditGame.Level.GetTile(bx, by);
+					if (DungeonBanditGame.Level.GetSolidBullet(tile, b.Velocity, borderx, bordery))
 					{
 						b.Position.Y -= b.Velocity.Y * ticks;
 						b.Velocity.Y = 0.0f;
@@ -241,12 +241,12 @@ namespace DungeonBandit
 				{
 					b.Move(ticks);
 					
-					Int32 bx = (Int32)b.Position.X / 40;
-					Int32 by = (Int32)b.Position.Y / 40;
-					Int32 border = (Int32)b.Position.X - (bx * 40);
-					Int32 bordery = (Int32)b.Position.Y - (by * 40);
-					i = DungeonBanditGame.Level.GetTile(bx, by);
-					if (i == 39 && DungeonBanditGame.DifficultyLevel < 5) 
+					Int32 bx = (Int32)b.Position.X / DungeonBanditGame.TILESIZE;
+					Int32 by = (Int32)b.Position.Y / DungeonBanditGame.TILESIZE;
+					Int32 borderx = (Int32)b.Position.X - (bx * DungeonBanditGame.TILESIZE);
+					Int32 bordery = (Int32)b.Position.Y - (by * DungeonBanditGame.TILESIZE);
+					tile = DungeonBanditGame.Level.GetTile(bx, by);
+					if (tile == 39 && DungeonBanditGame.DifficultyLevel < 5) 
 					{
 						DungeonBanditGame.Level.SetTile(bx, by, 38);
 						DungeonBanditGame.Level.AdjustSpawners();
@@ -256,7 +256,7 @@ namespace DungeonBandit
 					}
 					// A wall hit explodes the shot here and ends it at once, so the death code
 					// further down does not run a second explosion, splash and effect.
-					if (DungeonBanditGame.Level.GetSolidBullet(i, b.Velocity, border, bordery))
+					if (DungeonBanditGame.Level.GetSolidBullet(tile, b.Velocity, borderx, bordery))
 					{
 						b.Life = 0.0f;
 						b.Velocity.X = 0.0f;
@@ -266,13 +266,13 @@ namespace DungeonBandit
 						CheckSplashDamage(b.Position);
 						DungeonBanditGame.StartEffect(29);
 						
-						if(i == 4 || i == 115)
+						if(tile == 4 || tile == 115)
 						{
 							DungeonBanditGame.StartEffect(0);
 							DungeonBanditGame.Level.SetTile(bx, by, 2);
 						}
 						
-						if(i == 6 || i == 7 || i == 8 || i == 9)
+						if(tile == 6 || tile == 7 || tile == 8 || tile == 9)
 						{
 						    DungeonBanditGame.StartEffect(0);
 						    DungeonBanditGame.Level.SetTile(bx, by, 3);
@@ -287,11 +287,9 @@ namespace DungeonBandit
 					tv.X = 0;
 					tv.Y = 0;
 					
-					Vector2 npos = b.Position;
-					
 					// A smoke particle is left at the shot's position every frame, with a random
 					// rotation in the range 0 to 359.
-					Particle p = DungeonBanditGame.Particles.CreateParticle(37, npos, tv);
+					Particle p = DungeonBanditGame.Particles.CreateParticle(37, b.Position, tv);
 					p.ParticleType = 0;
 					p.Life = 100;
 					p.Scale = 0.4f;
@@ -303,12 +301,12 @@ namespace DungeonBandit
 				{
 					b.Move(ticks);
 					
-					Int32 bx = (Int32)b.Position.X / 40;
-					Int32 by = (Int32)b.Position.Y / 40;
-					Int32 border = (Int32)b.Position.X - (bx * 40);
-					Int32 bordery = (Int32)b.Position.Y - (by * 40);
-					i = DungeonBanditGame.Level.GetTile(bx, by);
-					if (i == 39 && DungeonBanditGame.DifficultyLevel < 5) 
+					Int32 bx = (Int32)b.Position.X / DungeonBanditGame.TILESIZE;
+					Int32 by = (Int32)b.Position.Y / DungeonBanditGame.TILESIZE;
+					Int32 borderx = (Int32)b.Position.X - (bx * DungeonBanditGame.TILESIZE);
+					Int32 bordery = (Int32)b.Position.Y - (by * DungeonBanditGame.TILESIZE);
+					tile = DungeonBanditGame.Level.GetTile(bx, by);
+					if (tile == 39 && DungeonBanditGame.DifficultyLevel < 5) 
 					{
 						DungeonBanditGame.Level.SetTile(bx, by, 38);
 						DungeonBanditGame.Level.AdjustSpawners();
@@ -316,13 +314,13 @@ namespace DungeonBandit
 						
 						b.Life = 0;
 					}
-					if (DungeonBanditGame.Level.GetSolidBullet(i, b.Velocity, border, bordery))
+					if (DungeonBanditGame.Level.GetSolidBullet(tile, b.Velocity, borderx, bordery))
 					{
 						b.Life = 0.0f;
 						b.Velocity.X = 0.0f;
 						b.Velocity.Y = 0.0f;
 						
-						if(i == 4 || i == 115)
+						if(tile == 4 || tile == 115)
 						{
 							DungeonBanditGame.StartEffect(0);
 							DungeonBanditGame.Level.SetTile(bx, by, 2);
@@ -334,9 +332,9 @@ namespace DungeonBandit
 				// a wall has just killed can still damage an enemy on the same tick.
 				if (es != null) 
 				{
-					for(LinkedListNode<Enemy> enodee = es.EnemyList.First; enodee != null; enodee = enodee.Next)
+					for(LinkedListNode<Enemy> enode = es.EnemyList.First; enode != null; enode = enode.Next)
 					{
-						Enemy e = enodee.Value;
+						Enemy e = enode.Value;
 						
 						if (b.IntersectsWithEnemy(e))
 						{
@@ -380,16 +378,16 @@ namespace DungeonBandit
 					// no light is left behind at a stale position.
 					if (b.Light != null) DungeonBanditGame.GlobalLights.DeleteItem(b.Light);
 					// Removal is deferred because deleting from BulletList while this loop walks
-					// it would break the enode.Next traversal.
+					// it would break the bnode.Next traversal.
 					DeleteItem(b);
 				}
 			}
 			
 			// The queue is drained after the main loop, and clearing it keeps later Update calls
 			// from removing the same shots again.
-			for(LinkedListNode<Bullet> enode = BulletsToRemove.First; enode != null; enode = enode.Next)
+			for(LinkedListNode<Bullet> bnode = BulletsToRemove.First; bnode != null; bnode = bnode.Next)
 			{
-				Bullet b = enode.Value;
+				Bullet b = bnode.Value;
 				
 				BulletList.Remove(b);
 			}
@@ -402,9 +400,9 @@ namespace DungeonBandit
 		/// </summary>
 		public void Update(float ticks)
 		{
-			for(LinkedListNode<Bullet> enode = BulletsToRemove.First; enode != null; enode = enode.Next)
+			for(LinkedListNode<Bullet> bnode = BulletsToRemove.First; bnode != null; bnode = bnode.Next)
 			{
-				Bullet b = enode.Value;
+				Bullet b = bnode.Value;
 				
 				BulletList.Remove(b);
 			}
@@ -413,9 +411,9 @@ namespace DungeonBandit
 		
 		public void Draw()
 		{
-			for(LinkedListNode<Bullet> enode = BulletList.First; enode != null; enode = enode.Next)
+			for(LinkedListNode<Bullet> bnode = BulletList.First; bnode != null; bnode = bnode.Next)
 			{
-				Bullet b = enode.Value;
+				Bullet b = bnode.Value;
 				
 				b.Draw();
 			}
@@ -426,9 +424,9 @@ namespace DungeonBandit
 		{
 			// The blast damages every enemy within 120 units that can be hit by bullets, except
 			// the four boulder AI types, for a flat 100 damage.
-			for(LinkedListNode<Enemy> enodec = DungeonBanditGame.LocalEnemies.EnemyList.First; enodec != null; enodec = enodec.Next)
+			for(LinkedListNode<Enemy> enode = DungeonBanditGame.LocalEnemies.EnemyList.First; enode != null; enode = enode.Next)
 			{
-				Enemy e = enodec.Value;
+				Enemy e = enode.Value;
 				
 				if (e.CanHitBullets && e.Alive && e.DistanceFrom(Position) < 120)
 				{
@@ -443,30 +441,30 @@ namespace DungeonBandit
 				}
 			}
 			
-			byte i;
+			byte tile;
 			// The 3x3 tile block around the blast centre is processed with the same tile changes
 			// as a direct hit, so walls next to the impact also break.
 			for(Int32 yy = -1; yy <= 1; yy ++)
 			{
 				for(Int32 xx = -1; xx <= 1; xx ++)
 				{
-					Int32 lx = ((Int32)Position.X / 40) + xx;
-					Int32 ly = ((Int32)Position.Y / 40) + yy;
+					Int32 lx = ((Int32)Position.X / DungeonBanditGame.TILESIZE) + xx;
+					Int32 ly = ((Int32)Position.Y / DungeonBanditGame.TILESIZE) + yy;
 					
-					i = DungeonBanditGame.Level.GetTile(lx, ly);
-					if(i == 4 || i == 115)
+					tile = DungeonBanditGame.Level.GetTile(lx, ly);
+					if(tile == 4 || tile == 115)
 					{
 						DungeonBanditGame.StartEffect(0);
 						DungeonBanditGame.Level.SetTile(lx, ly, 2);
 					}
 					
-					if(i == 6 || i == 7 || i == 8 || i == 9)
+					if(tile == 6 || tile == 7 || tile == 8 || tile == 9)
 					{
 					    DungeonBanditGame.StartEffect(0);
 					    DungeonBanditGame.Level.SetTile(lx, ly, 3);
 					}
 					
-					if (i == 39 && DungeonBanditGame.DifficultyLevel < 5) 
+					if (tile == 39 && DungeonBanditGame.DifficultyLevel < 5) 
 					{
 						DungeonBanditGame.Level.SetTile(lx, ly, 38);
 						DungeonBanditGame.Level.AdjustSpawners();

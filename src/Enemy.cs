@@ -169,8 +169,8 @@ namespace DungeonBandit
             // This snaps to the centre of a 40-pixel cell. Example: an X of 97 becomes 2*40+20 =
             // 100. The head's wall check only compares tiles, so an off-centre start would turn
             // off the grid.
-            Position.X = ((int)(Position.X / 40) * 40) + 20;
-            Position.Y = ((int)(Position.Y / 40) * 40) + 20;
+            Position.X = ((int)(Position.X / DungeonBanditGame.TILESIZE) * DungeonBanditGame.TILESIZE) + (DungeonBanditGame.TILESIZE / 2);
+            Position.Y = ((int)(Position.Y / DungeonBanditGame.TILESIZE) * DungeonBanditGame.TILESIZE) + (DungeonBanditGame.TILESIZE / 2);
 
             // flip direction
             Velocity.X = Velocity.X * -1;

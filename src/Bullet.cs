@@ -94,13 +94,13 @@ namespace DungeonBandit
 			return true;
 		}
 		
-		public bool IntersectsWithCraft(Player craft)
+		public bool IntersectsWithPlayer(Player player)
 		{
 			Vector2 t;
-			t.X = System.Math.Abs(this.Position.X - craft.Position.X);
-			if (t.X > craft.Radius) return false;
-			t.Y = System.Math.Abs(this.Position.Y - craft.Position.Y);
-			if (t.Y > craft.Radius) return false;
+			t.X = System.Math.Abs(this.Position.X - player.Position.X);
+			if (t.X > player.Radius) return false;
+			t.Y = System.Math.Abs(this.Position.Y - player.Position.Y);
+			if (t.Y > player.Radius) return false;
 			return true;
 		}
 		

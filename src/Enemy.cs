@@ -288,13 +288,13 @@ namespace DungeonBandit
         }
 
         // check for collisions with player
-        private bool IntersectsWithPlayerBoulder(ref Player craft)
+        private bool IntersectsWithPlayerBoulder(ref Player player)
         {
             Vector2 t = new Vector2(0, 0);
-            t.X = Math.Abs(Position.X - craft.Position.X);
+            t.X = Math.Abs(Position.X - player.Position.X);
             if (t.X > 30)
                 return false;
-            t.Y = Math.Abs(Position.Y - craft.Position.Y);
+            t.Y = Math.Abs(Position.Y - player.Position.Y);
             if (t.Y > 30)
                 return false;
             return true;
@@ -1137,14 +1137,14 @@ namespace DungeonBandit
         }
 
         // check for collisions with player
-        public bool IntersectsWithPlayer(ref Player craft)
+        public bool IntersectsWithPlayer(ref Player player)
         {
             Vector2 t = new Vector2(0, 0);
-            t.X = Math.Abs(Position.X - craft.Position.X);
-            if (t.X > craft.Radius)
+            t.X = Math.Abs(Position.X - player.Position.X);
+            if (t.X > player.Radius)
                 return false;
-            t.Y = Math.Abs(Position.Y - craft.Position.Y);
-            if (t.Y > craft.Radius)
+            t.Y = Math.Abs(Position.Y - player.Position.Y);
+            if (t.Y > player.Radius)
                 return false;
             return true;
         }
